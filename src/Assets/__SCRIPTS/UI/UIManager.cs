@@ -1,0 +1,6 @@
+namespace VeldeFen.Highwater.UI
+{
+    public class UIManager : UIManagerBase<UIManager>
+    {
+    }
+}

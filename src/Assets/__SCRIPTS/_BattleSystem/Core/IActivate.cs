@@ -1,0 +1,7 @@
+namespace VeldeFen.Highwater.BattleSystem.Core
+{
+    public interface IActivate
+    {
+        string Node { get; }
+    }
+}

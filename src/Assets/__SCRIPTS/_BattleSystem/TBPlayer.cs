@@ -1,0 +1,11 @@
+namespace VeldeFen.Highwater.BattleSystem
+{
+    public class TBPlayer
+    {
+        public enum PlayerSelectedAction
+        {
+            MOVE,
+            ATTACK
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VeldeFen.Highwater.BattleSystem.Units
+{
+    public interface IUnit
+    {
+        string UnitName { get; }
+    }
+}
