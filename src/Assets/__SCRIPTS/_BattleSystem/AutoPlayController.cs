@@ -450,7 +450,7 @@ namespace VeldeFen.Highwater.BattleSystem.AutoPlay
 
         private void CreateNewTempFileForRecording()
         {
-            PlayFile.OpenNewTempFile(SceneManager.GetActiveScene().name, battleSystem.GetBattleName(), battleSystem.GetBattleVersion());
+            PlayFile.OpenNewTempFile(SceneManager.GetActiveScene().name, battleSystem?.GetBattleName(), battleSystem?.GetBattleVersion());
         }
         #endregion
 
