@@ -2,6 +2,5 @@ namespace VeldeFen.Highwater.BattleSystem.Core
 {
     public interface IActivate
     {
-        string Node { get; }
     }
 }
