@@ -148,7 +148,7 @@ namespace VeldeFen.Highwater.Example
             return screen;
         }
 
-        public static T Wire<T>(T target, params object[] fields)
+        private static T Wire<T>(T target, params object[] fields)
         {
             for (int i = 0; i < fields.Length; i += 2)
             {
