@@ -66,6 +66,9 @@ namespace VeldeFen.Highwater.Tests
             Assert.Empty(PlayFile.GetAllSaves());
             Assert.Equal("1:Ada:SKIP", File.ReadLines(PathOf("temp.hw")).Last());
             Assert.Equal(9, File.ReadAllLines(PathOf("temp.hw")).Length);
+
+            PlayFile.CleanTempFile();
+            Assert.False(PlayFile.HasTempPlay());
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace VeldeFen.Highwater.BattleSystem.AutoPlay
         {
             string fullPath = Path.Combine(Application.persistentDataPath,  TEMP_FILE);
             
-            using (StreamWriter writer = File.AppendText(fullPath))
+            using (StreamWriter writer = File.CreateText(fullPath))
             {
                 writer.Flush();
                 writer.Close();
