@@ -204,7 +204,14 @@ namespace VeldeFen.Highwater.Example
             GameObject button = path.Aggregate(parent, Find);
             if (button != null && button.activeInHierarchy)
             {
-                button.GetComponent<Button>().onClick.Invoke();
+                try
+                {
+                    button.GetComponent<Button>().onClick.Invoke();
+                }
+                catch (Exception exception)
+                {
+                    Debug.Log(exception.Message);
+                }
             }
             else
             {
