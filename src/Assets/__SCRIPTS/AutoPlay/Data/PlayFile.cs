@@ -74,8 +74,8 @@ namespace VeldeFen.Highwater.BattleSystem.AutoPlay
             
             if (Directory.Exists(Application.persistentDataPath))
             {
-                var hdDirectoryInWhichToSearch = new DirectoryInfo(Application.persistentDataPath);
-                FileInfo[] filesInDir = hdDirectoryInWhichToSearch.GetFiles("*.hw");
+                var saveDirectory = new DirectoryInfo(Application.persistentDataPath);
+                FileInfo[] filesInDir = saveDirectory.GetFiles("*.hw");
 
                 foreach (FileInfo foundFile in filesInDir)
                 {
@@ -106,16 +106,16 @@ namespace VeldeFen.Highwater.BattleSystem.AutoPlay
             using StreamReader reader = File.OpenText(Path.Combine(Application.persistentDataPath, fileName));
             
             string currentLine;
-            int currentHashtagCounter = 0;
+            int headerBorderCounter = 0;
             while ((currentLine = reader.ReadLine()) != null)
             {
                 if (currentLine.StartsWith("*"))
                 {
-                    currentHashtagCounter++;
+                    headerBorderCounter++;
                     continue;
                 }
 
-                if (currentHashtagCounter >= 2)
+                if (headerBorderCounter >= 2)
                 {
                     steps.Add(currentLine);
                 }
