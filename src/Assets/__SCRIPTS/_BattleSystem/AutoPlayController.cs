@@ -83,9 +83,9 @@ namespace VeldeFen.Highwater.BattleSystem.AutoPlay
             UnsubscribeFromBattle();
         }
 
-        private void OnBattleStarted(BattleManager obj)
+        private void OnBattleStarted(BattleManager battleManager)
         {
-            battleSystem = obj;
+            battleSystem = battleManager;
             SubscribeToBattle();
             BattleStarted();
         }
@@ -531,7 +531,7 @@ namespace VeldeFen.Highwater.BattleSystem.AutoPlay
             return isPlayerWon ? "W" : "L";
         }
 
-        private void PlayerTurnStarted(bool isHuman, System.Action onFinish)
+        private void PlayerTurnStarted(bool isHuman, Action onFinish)
         {
             if (isHuman && isWaitingEnemyTurn)
             {
